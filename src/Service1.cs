@@ -95,10 +95,10 @@ namespace MediaGatewayService
 		/// </summary>
 		static void DefaultConfigureLog()
 		{
-			Logger g = ((Hierarchy)log4net.LogManager.GetRepository()).Root;
-			g.AddAppender(GetFileAppender());
+			Logger root = ((Hierarchy)log4net.LogManager.GetRepository()).Root;
+			root.AddAppender(GetFileAppender());
 			// Marks the repository as configured, since no XmlConfigurator call ran on this path.
-			g.Repository.Configured = true;
+			root.Repository.Configured = true;
 		}
 		/// <summary>
 		/// log4net.Appender.FileAppender
@@ -241,10 +241,10 @@ namespace MediaGatewayService
 				{
 					DirectoryInfo dir = new DirectoryInfo(".\\mg_log");
 
-					FileInfo[] fileinfo = dir.GetFiles();
+					FileInfo[] files = dir.GetFiles();
 					DateTime dateTime = DateTime.Now;
 
-					foreach (FileInfo file in fileinfo)
+					foreach (FileInfo file in files)
 					{
 						// Days truncates. With 30, a file 30 days 23 h old stays, and it is
 						// deleted once 31 full days have passed.
