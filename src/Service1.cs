@@ -118,7 +118,7 @@ namespace MediaGatewayService
 			logAppender.MaxSizeRollBackups = 3;
 			logAppender.MaximumFileSize = "1MB";
 			logAppender.StaticLogFileName = true;
-			// Relative name, so the file lands in the process's current directory.
+			// Relative name: log4net resolves it against the application's base folder.
 			logAppender.File = "MGW_LOG.txt";
 			logAppender.Layout = new PatternLayout("[%logger{1}(%line):%date{MM/dd HH:mm:ss}] %message%n");
 			// Only Warn and above reach the default file.
